@@ -167,4 +167,11 @@ namespace Robotics.Msrsex1.Proxy
             return op.ResponsePort;
         }
     }
+
+    /// <summary>
+    /// Get Operation signature
+    /// </summary>
+    public class Get : Get<GetRequestType, PortSet<Msrsex1State, Fault>>
+    {
+    }
 }
