@@ -73,7 +73,7 @@ namespace Robotics.Msrsex1.Proxy
         /// Asks the constructor service to create this service. The result arrives later on the
         /// returned port, so the caller must receive on it.
         /// </summary>
-        public static DsspResponsePort<CreateResponse> CreateService(ConstructorPort contructorServicePort, params PartnerType[] partners)
+        public static DsspResponsePort<CreateResponse> CreateService(ConstructorPort constructorServicePort, params PartnerType[] partners)
         {
             DsspResponsePort<CreateResponse> responsePort =
                 new DsspResponsePort<CreateResponse>();
@@ -87,15 +87,15 @@ namespace Robotics.Msrsex1.Proxy
             }
             
             Microsoft.Dss.Services.Constructor.Create create = new Microsoft.Dss.Services.Constructor.Create(serviceInfo, responsePort);
-            contructorServicePort.Post(create);
+            constructorServicePort.Post(create);
             return responsePort;
         }
 
-        public static DsspResponsePort<CreateResponse> CreateService(ConstructorPort contructorServicePort)
+        public static DsspResponsePort<CreateResponse> CreateService(ConstructorPort constructorServicePort)
         {
             // The explicit null reaches the overload above as a null array, not as a one-element
             // array.
-            return CreateService(contructorServicePort, null);
+            return CreateService(constructorServicePort, null);
         }
     }
 
