@@ -100,7 +100,7 @@ namespace Robotics.Msrsex1.Proxy
     }
 
     [DataContract()]
-    [XmlRoot("Msrsex1State", Namespace = "http://schemas.tempuri.org/2007/04/msrsex1.html")]	
+    [XmlRoot("Msrsex1State", Namespace = Contract.Identifier)]	
     public class Msrsex1State: ICloneable
     {
          public void CopyTo(Msrsex1State target)
