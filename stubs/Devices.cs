@@ -22,11 +22,12 @@ namespace Phidgets.Robotics.Services.PhidgetInterfaceKitBoards.Proxy
     public class PhidgetInterfaceKitBoardsOperations
     {
         public static readonly bool[] Outputs = new bool[8];
-        private static readonly List<PhidgetInterfaceKitBoardsOperations> _subscribers = new List<PhidgetInterfaceKitBoardsOperations>();
 
+        /// <summary>
+        /// The board sends no notifications, so a subscription needs nothing kept.
+        /// </summary>
         public void SelectiveSubscribe(object request, PhidgetInterfaceKitBoardsOperations notificationPort)
         {
-            _subscribers.Add(notificationPort);
         }
 
         public void SetOutput(SetOutputRequestType request)
